@@ -102,6 +102,9 @@ public class UIBrowserMode : MonoBehaviour {
 		}
 		vrControl.onValueChanged.AddListener (VRControl);
 
+		trueColor.isOn = PlayerPrefs.GetInt ("TrueColor", 1) == 1;
+		trueColor.onValueChanged.AddListener (TrueColor);
+
 		// vm indexes videoModes and videoModesDescription, so it must stay within 0..2. The
 		// default of 1 selects "FORMAT:RGB16".
 		vm = PlayerPrefs.GetInt ("VideoMode",1);

@@ -218,6 +218,11 @@ public class UILite : MonoBehaviour
 
 	}
 
+	void Start ()
+	{
+		Init();
+	}
+
 	public bool Init ()
 	{
 

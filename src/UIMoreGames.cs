@@ -19,6 +19,7 @@ public class UIMoreGames : MonoBehaviour
     string thisGame;
     GameObject crossPromotionGame;
     GameObject crossPromotion;
+    public string listUrl = "http://203.0.113.10/gp/cross.txt";
 
     void Start()
     {
@@ -70,7 +71,7 @@ public class UIMoreGames : MonoBehaviour
     {
         // The list is expected as "package,imageUrl" entries split by ';', with newlines dropped
         // first so a trailing line break does not become part of a name.
-        WWW www = new WWW("http://203.0.113.10/gp/cross.txt");
+        WWW www = new WWW(listUrl);
         yield return www;
         string tempgames = www.text.Replace("\n", string.Empty);
         games = tempgames.Split(';');

@@ -397,7 +397,7 @@ public class VaRVideoPlayer : MonoBehaviour
 			else
 			{
 				
-				subtitlePath = PlayerPrefs.GetString("SelectedFile", null);
+				subtitlePath = path;
 				// Swaps the last three characters, the extension, for srt, e.g. movie.mkv becomes
 				// movie.srt. It only suits three-letter extensions; movie.ts becomes movie.srt
 				// too, since it keeps "movie." and adds "srt".
@@ -442,8 +442,7 @@ public class VaRVideoPlayer : MonoBehaviour
 		}
 		Resize();
 		ready = true;
-		// Throws if no handler is assigned before playback becomes ready.
-		OnReadyFull();
+		if (OnReadyFull != null) OnReadyFull();
 
 		buffering = false;
 		//Para mejorar el estado de los frames al principio
@@ -457,7 +456,7 @@ public class VaRVideoPlayer : MonoBehaviour
 	/// </summary>
 	public IEnumerator Reload()
 	{
-		OnErrorFull();
+		if (OnErrorFull != null) OnErrorFull();
 
 		Unload();
 		ready = false;

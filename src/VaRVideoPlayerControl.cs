@@ -29,6 +29,7 @@ public class VaRVideoPlayerControl : MonoBehaviour
 		// ready is reset before Init so Update does not render until the player's own startup
 		// routine sets it again.
 		mediaPlayer.ready = false;
+		mediaPlayer.OnReadyFull += Resize;
 		mediaPlayer.Init();
 		IniciarSubtitulos();
 	}
