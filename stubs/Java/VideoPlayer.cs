@@ -1,4 +1,4 @@
-// Stand-in for the native video player (EasyMovieTexture's Java VideoPlayer, a device): it reads the MP4 boxes and plays along with Time.
+// Stand-in for the native video player (a device): it reads the MP4 boxes and plays along with Time.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -95,9 +95,10 @@ namespace com.EasyMovieTexture
 		// Moves the position on with Time.time while playing and ends the media at its duration.
 		void Tick()
 		{
+			float now = UnityEngine.Time.time;
+			if (state == 1 && now > markTime) { state = 3; markTime = now; }
 			if (state != 3)
 				return;
-			float now = UnityEngine.Time.time;
 			positionMs += (now - markTime) * 1000f;
 			markTime = now;
 			if (media.durationMs > 0 && positionMs >= media.durationMs)
@@ -118,7 +119,7 @@ namespace com.EasyMovieTexture
 			if (state == 6)
 				positionMs = 0;
 			markTime = UnityEngine.Time.time;
-			state = 3;
+			state = state == 0 ? 1 : 3; // the first Play opens the media (1) and plays from the next frame, as the device does
 		}
 
 		public void Pause()
