@@ -12,7 +12,7 @@ namespace UnityEngine
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Object> destroyQueue = new List<Object>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
-		internal static int phase;
+		internal static int phase, frameCount;
 		internal static string pendingScene;
 
 		/// <summary>The build's scenes in build order: name and the builder of its objects.</summary>
@@ -45,7 +45,7 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			PlayerPrefs.values = null;
 			Screen.orientation = ScreenOrientation.LandscapeLeft;
-			Screen.sleepTimeout = -2;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			pendingScene = null;
 			Directory.CreateDirectory(dataPath);
 			Directory.SetCurrentDirectory("/");
@@ -67,6 +67,7 @@ namespace UnityEngine
 		static void OneFrame()
 		{
 			Time.time += Time.deltaTime;
+			frameCount++;
 			phase++;
 			List<Behaviour> pending;
 			while ((pending = Live().Where(b => !b.started).ToList()).Count > 0)

@@ -271,7 +271,7 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal object waiting;
 		internal float resumeAt;
-		internal int stamp;
+		internal int stamp, frame;
 		internal bool done;
 
 		internal bool Stop() { done = true; return true; }
@@ -285,6 +285,7 @@ namespace UnityEngine
 			if (!more || done) { done = true; Engine.coroutines.Remove(this); return; }
 			waiting = routine.Current;
 			stamp = Engine.phase;
+			frame = Engine.frameCount;
 			if (waiting is WaitForSeconds w) resumeAt = Time.time + w.seconds;
 		}
 
@@ -295,6 +296,7 @@ namespace UnityEngine
 			if (endOfFrame) return false;
 			if (waiting is WaitForSeconds) return Time.time >= resumeAt;
 			if (waiting is Coroutine c) return c.done;
+			if (waiting is WWW) return Engine.frameCount > frame;
 			return true;
 		}
 	}
