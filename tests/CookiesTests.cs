@@ -7,9 +7,7 @@ public class CookiesTests
 	static void Start(string uri)
 	{
 		AndroidLauncher.uri = uri;
-		Engine.scenes["Cookies"] = Program.BuildCookies;
-		Engine.Load("Cookies");
-		Engine.Frame(2);
+		Host.Open("Cookies", Program.BuildCookies, 2);
 	}
 
 	[Fact]

@@ -18,6 +18,14 @@ public static class Host
 		return dir;
 	}
 
+	/// <summary>Registers a scene's builder, loads the scene and runs frames.</summary>
+	public static void Open(string scene, Action build, int frames = 1)
+	{
+		Engine.scenes[scene] = build;
+		Engine.Load(scene);
+		Engine.Frame(frames);
+	}
+
 	/// <summary>Finds or makes the object at "A/B/C" (inactive ones too) and adds the components it lacks.</summary>
 	public static GameObject Make(string path, params Type[] components)
 	{

@@ -30,16 +30,9 @@ public class MenuTests
 
 	static void Click(string path) => GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
 
-	static void Scene(string name, System.Action build)
-	{
-		Engine.scenes[name] = build;
-		Engine.Load(name);
-		Engine.Frame();
-	}
-
 	static UIBrowserMode Open()
 	{
-		Scene("BrowserMode", () =>
+		Host.Open("BrowserMode", () =>
 		{
 			UIBrowserMode ui = Build<UIBrowserMode>("Menu");
 			foreach (string n in "CurrentVideoMode CurrentVideoModeDescription CurrentPlayingMode CurrentPlayingModeDescription ImageSettingsDescription LensDistortionDescription HWDescription".Split(' '))
@@ -60,7 +53,7 @@ public class MenuTests
 	public void MainMenuRoutesItsButtons()
 	{
 		Host.Reset();
-		Scene("MainMenu", () => Build<UIMainMenu>("Menu"));
+		Host.Open("MainMenu", () => Build<UIMainMenu>("Menu"));
 		Click("Menu/facebook"); Click("Menu/rate"); Click("Menu/pro");
 		Assert.Equal(new[] { "https://www.facebook.com/VRVideoPlayer/", "market://details?id=com.example.VRVideoPlayer", "market://details?id=com.example.VRPlayerPRO" }, Engine.openedUrls);
 		Click("Menu/quit");
@@ -70,7 +63,7 @@ public class MenuTests
 		Assert.True(Engine.quitRequested);
 		Click("Menu/play"); Engine.Frame();
 		Assert.Equal("BrowserMode", Now);
-		Scene("MainMenu", Engine.scenes["MainMenu"]);
+		Host.Open("MainMenu", Engine.scenes["MainMenu"]);
 		Click("Menu/moreGames"); Engine.Frame();
 		Assert.Equal("MoreGames", Now);
 		Assert.Empty(Engine.errors);
@@ -80,7 +73,7 @@ public class MenuTests
 	public void MainMenuSharesThroughTheChooser()
 	{
 		Host.Reset();
-		Scene("MainMenu", () => Build<UIMainMenu>("Menu"));
+		Host.Open("MainMenu", () => Build<UIMainMenu>("Menu"));
 		Click("Menu/share");
 		Intent chooser = com.unity3d.player.UnityPlayer.currentActivity.started.Last();
 		Assert.Equal("Share Via", chooser.extras[Intent.EXTRA_TITLE]);
@@ -116,7 +109,7 @@ public class MenuTests
 			Host.Box("More/Back", 100, 0, 5);
 			Host.Box("More/Facebook", 200, 0, 5);
 		};
-		Scene("MoreGames", Engine.scenes["MoreGames"]);
+		Host.Open("MoreGames", Engine.scenes["MoreGames"]);
 		Engine.Frame(5);
 		Transform promo = GameObject.Find("CrossPromotion").transform;
 		Assert.Equal(new[] { "com.a.one", "com.b.two" }, Enumerable.Range(0, promo.childCount).Select(i => promo.GetChild(i).name));
@@ -129,7 +122,7 @@ public class MenuTests
 		Assert.True(GameObject.Find("More/sonidoClick").GetComponent<AudioSource>().isPlaying);
 		Engine.Tap(new Vector3(100, 0, 0));
 		Assert.Equal("MainMenu", Now);
-		Scene("MoreGames", Engine.scenes["MoreGames"]);
+		Host.Open("MoreGames", Engine.scenes["MoreGames"]);
 		Engine.Press(KeyCode.Escape); Engine.Frame();
 		Assert.Equal("MainMenu", Now);
 		Assert.Empty(Engine.errors);
@@ -233,7 +226,7 @@ public class MenuTests
 
 	static void Browser<T>(string folder) where T : FileBrowser
 	{
-		Scene("Browser", () =>
+		Host.Open("Browser", () =>
 		{
 			GameObject item = Host.Make("Canvas/List/Item", typeof(Button), typeof(fileClass));
 			item.GetComponent<fileClass>().label = Host.Make<Text>("Canvas/List/Item/Label");

@@ -41,7 +41,7 @@ public class OverlayTests
 	// Builds and loads a UILite scene (player: MediaPlayerCtrl by default), runs two frames.
 	static MediaPlayerCtrl Lite(string scene, Action player = null)
 	{
-		Engine.scenes[scene] = () =>
+		Host.Open(scene, () =>
 		{
 			foreach (string[] p in Ui.Select(p => P(p).Split('/')))
 				for (int n = 2; n <= p.Length; n++) Host.Make(string.Join('/', p[..n]), typeof(Button), typeof(Slider), typeof(Text));
@@ -57,9 +57,7 @@ public class OverlayTests
 			}
 			(player ?? (() => Host.Make("Player", typeof(MediaPlayerCtrl))))();
 			Host.Make("UI", typeof(UILite));
-		};
-		Engine.Load(scene);
-		F(2);
+		}, 2);
 		return GameObject.FindObjectOfType<MediaPlayerCtrl>();
 	}
 

@@ -47,9 +47,7 @@ public class PlayerTests
 	{
 		PlayerPrefs.SetString("SelectedFile", url);
 		if (!PlayerPrefs.HasKey("SelectedSubtitle")) PlayerPrefs.SetString("SelectedSubtitle", null);
-		Engine.scenes["Player"] = () => Build(curved, control);
-		Engine.Load("Player");
-		Engine.Frame(frames);
+		Host.Open("Player", () => Build(curved, control), frames);
 		return Object.FindObjectOfType<VaRVideoPlayer>();
 	}
 
