@@ -27,8 +27,8 @@ public class Cookies : MonoBehaviour {
 			if (uri.EndsWith(".jpg", System.StringComparison.OrdinalIgnoreCase)) 
 			{
 				loading.SetActive (true);
-				// Drops the first 6 characters, the URI scheme prefix, and keeps the path.
-				uri = uri.Substring (6, uri.Length - 6);
+				// Drops the first 7 characters, the URI scheme prefix file://, and keeps the path.
+				uri = uri.Substring (7, uri.Length - 7);
 				PlayerPrefs.SetString ("SelectedFile", uri);
 				PlayerPrefs.SetString ("BrowserMode", "Gallery");
 				Application.LoadLevel ("CameraCardboard");

@@ -71,8 +71,7 @@ public class UINoVR : MonoBehaviour {
     }
     public void CambiarDistancia(float value)
     {
-        // The y value comes from this object's own position, not the screen's.
-        pantallaR.transform.localPosition = new Vector3(distance.value, transform.localPosition.y, pantallaR.transform.localPosition.z);
+        pantallaR.transform.localPosition = new Vector3(distance.value, pantallaR.transform.localPosition.y, pantallaR.transform.localPosition.z);
     }
     public void CambiarPosicion(float value)
     {

@@ -398,10 +398,9 @@ public class VaRVideoPlayer : MonoBehaviour
 			{
 				
 				subtitlePath = path;
-				// Swaps the last three characters, the extension, for srt, e.g. movie.mkv becomes
-				// movie.srt. It only suits three-letter extensions; movie.ts becomes movie.srt
-				// too, since it keeps "movie." and adds "srt".
-				subtitlePath = subtitlePath.Substring(0, subtitlePath.Length - 3) + "srt";
+				// Swaps whatever follows the last dot, the extension, for srt, e.g. movie.mkv and
+				// movie.ts both become movie.srt.
+				subtitlePath = subtitlePath.Substring(0, subtitlePath.LastIndexOf('.') + 1) + "srt";
 
 				if (network)
 				{
@@ -822,12 +821,12 @@ public class VaRVideoPlayer : MonoBehaviour
 			if (PlayerPrefs.GetInt("VRControl", 0) == 1)
 			{
 				GameObject.Find("CanvasVR/PanelControles/Pausa").SetActive(false);
-				GameObject.Find("CanvasVR/PanelControles/Play").SetActive(true);
+				GameObject.Find("CanvasVR/PanelControles").transform.Find("Play").gameObject.SetActive(true);
 			}
 			else
 			{
 				GameObject.Find("Canvas/PanelControles/Pausa").SetActive(false);
-				GameObject.Find("Canvas/PanelControles/Play").SetActive(true);
+				GameObject.Find("Canvas/PanelControles").transform.Find("Play").gameObject.SetActive(true);
 			}
 		}
 	}

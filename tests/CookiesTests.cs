@@ -22,7 +22,7 @@ public class CookiesTests
 
 		Start("file:///sdcard/photo.JPG");
 		Assert.Equal("CameraCardboard", Application.loadedLevelName);
-		Assert.EndsWith("/sdcard/photo.JPG", PlayerPrefs.GetString("SelectedFile"));
+		Assert.Equal("/sdcard/photo.JPG", PlayerPrefs.GetString("SelectedFile"));
 	}
 
 	[Fact]

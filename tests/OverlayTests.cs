@@ -258,9 +258,10 @@ public class OverlayTests
 		(u.player, u.controles, u.layerUI, u.pantallaL, u.pantallaR) = (Host.Make<MediaPlayerCtrl>("Player"), Host.Make<CanvasGroup>("Canvas"), 1 << 5, Host.Make("PL"), Host.Make("PR"));
 		F(2);
 
+		u.pantallaR.transform.localPosition = new Vector3(0, 0.25f, 0);
 		u.fov.value = 200;
 		u.distance.value = 0.3f;
-		Assert.Equal((200f, 0.3f), (MathF.Round(u.pantallaR.transform.localEulerAngles.y), u.pantallaR.transform.localPosition.x));
+		Assert.Equal((200f, 0.3f, 0.25f), (MathF.Round(u.pantallaR.transform.localEulerAngles.y), u.pantallaR.transform.localPosition.x, u.pantallaR.transform.localPosition.y));
 		void Tap(string name) => Engine.Tap(GameObject.Find(name).transform.position);
 		(float, float) Eyes() => (u.cameraL.transform.localPosition.x, u.cameraR.transform.localPosition.x);
 		Tap("Pausa");

@@ -63,7 +63,7 @@ public class PlayerTests
 	public void PlaysALocalVideo()
 	{
 		string dir = Host.Reset();
-		Put(dir, "wide", "a.mp4");
+		Put(dir, "wide", "a.mp4", "a.ts");
 		Put(dir, "tall", "b.mp4");
 		File.WriteAllText(dir + "/a.srt", "1");
 		File.WriteAllText(dir + "/chosen.srt", "1");
@@ -79,7 +79,7 @@ public class PlayerTests
 		Assert.Same(p.m_SubtitleTexture, GameObject.Find("PantallaR/Subtitulos").GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
 
 		PlayerPrefs.SetString("SelectedSubtitle", null);
-		p = Open("file://" + dir + "/a.mp4");
+		p = Open("file://" + dir + "/a.ts");
 		Assert.Equal((2, "a.srt"), (p.subtitleTracks, p.subtitleTracksDescription[1]));
 
 		// A curved left screen keeps its scale; its subtitle quad moves in front of the left eye.
@@ -233,9 +233,12 @@ public class PlayerTests
 		Put(dir, "wide", "a.mp4");
 		VaRVideoPlayer p = Open("file://" + dir + "/a.mp4");
 		GameObject[] pausa = { GameObject.Find("Canvas/PanelControles/Pausa"), GameObject.Find("CanvasVR/PanelControles/Pausa") };
+		GameObject[] play = { GameObject.Find("Canvas/PanelControles/Play"), GameObject.Find("CanvasVR/PanelControles/Play") };
+		// While playing the overlay shows Pausa and hides Play.
+		foreach (GameObject b in play) b.SetActive(false);
 		Engine.Focus(false);
 		Assert.Equal(4, p.GetState());
-		Assert.Equal((false, true), (pausa[0].activeSelf, pausa[1].activeSelf));
+		Assert.Equal((false, true, true, false), (pausa[0].activeSelf, pausa[1].activeSelf, play[0].activeSelf, play[1].activeSelf));
 
 		// Paused already: nothing more; playing again with the VR controls: those swap.
 		PlayerPrefs.SetInt("VRControl", 1);
@@ -246,7 +249,7 @@ public class PlayerTests
 		Engine.Frame();
 		Engine.Focus(false);
 		Assert.Equal(4, p.GetState());
-		Assert.False(pausa[1].activeSelf);
+		Assert.Equal((false, true), (pausa[1].activeSelf, play[1].activeSelf));
 		Assert.Empty(Engine.errors);
 	}
 
