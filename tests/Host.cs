@@ -33,10 +33,7 @@ public static class Host
 		GameObject go = null;
 		foreach (string name in path.Split('/'))
 		{
-			go = null;
-			if (parent != null)
-				for (int i = 0; i < parent.childCount; i++)
-					if (parent.GetChild(i).name == name) go = parent.GetChild(i).gameObject;
+			go = parent != null ? parent.Find(name)?.gameObject : null;
 			if (go == null && parent == null && GameObject.Find(name) is GameObject root && root.transform.parent == null) go = root;
 			if (go == null)
 			{

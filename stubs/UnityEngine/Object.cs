@@ -314,7 +314,7 @@ namespace UnityEngine
 		public Transform parent { get => parentField; set => SetParent(value, true); }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public Transform Find(string name) => children.Find(c => c.gameObject.name == name);
+		public Transform Find(string name) => children.Find(c => c.name == name);
 
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
