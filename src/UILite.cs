@@ -107,6 +107,9 @@ public class UILite : MonoBehaviour
 	//Coroutine for autohide control panel
 	private IEnumerator desaparecerControl;
 
+	//Coroutine for the error message, kept so VideoReady stops the one that runs
+	private IEnumerator error;
+
 	//Set to true if we are in de "CameraCardboard" scene
 	private bool cameraCardboard;
 
@@ -457,7 +460,7 @@ public class UILite : MonoBehaviour
 	private void VideoReady()
 	{
 		//Stop buffering if player starts in error state then inmediatly jumps to ready state to stop buffering without message
-		StopCoroutine(Error());
+		if(error != null) StopCoroutine(error);
 
 		//Set the maxValue of our position slider to its duration
 		posicion.maxValue = player.GetDuration();
@@ -523,7 +526,8 @@ public class UILite : MonoBehaviour
 
 	private void VideoError(int code)
 	{
-		StartCoroutine(Error()); // Start couroutine
+		error = Error();
+		StartCoroutine(error); // Start couroutine
 	}
 
 	IEnumerator Error()
@@ -655,8 +659,8 @@ public class UILite : MonoBehaviour
 		if(!pantallaCurva)
 		{
 			//Move screens vertically
-			pantallaL.transform.localPosition = new Vector3(pantallaL.transform.position.x, pantallaLPos.y + distanceVertical.value * pantallaL.transform.up.y, pantallaL.transform.position.z);
-			pantallaR.transform.localPosition = new Vector3(pantallaR.transform.position.x, pantallaRPos.y + distanceVertical.value * pantallaR.transform.up.y, pantallaR.transform.position.z);
+			pantallaL.transform.localPosition = new Vector3(pantallaL.transform.localPosition.x, pantallaLPos.y + distanceVertical.value * pantallaL.transform.up.y, pantallaL.transform.localPosition.z);
+			pantallaR.transform.localPosition = new Vector3(pantallaR.transform.localPosition.x, pantallaRPos.y + distanceVertical.value * pantallaR.transform.up.y, pantallaR.transform.localPosition.z);
 		}
 
 		// 357.1428 is 100 / 0.28, the vertical slider maximum, so 0.14 shows as 50%.

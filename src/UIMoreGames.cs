@@ -75,6 +75,7 @@ public class UIMoreGames : MonoBehaviour
         yield return www;
         string tempgames = www.text.Replace("\n", string.Empty);
         games = tempgames.Split(';');
+        www.Dispose();
         foreach(string game in games)
         {
             string[] currentString = game.Split(',');
@@ -92,9 +93,10 @@ public class UIMoreGames : MonoBehaviour
                 currentGame.name = currentGameName;
                 WWW wwwTexture = new WWW(currentString[1]);
                 yield return wwwTexture;
-                // The sprite reads a fixed 128x128 area from the bottom-left of the downloaded
-                // image, so icons are expected at least that size.
-                currentGame.GetComponent<Image>().sprite = Sprite.Create(wwwTexture.texture, new Rect(0, 0, 128, 128), new Vector2(.5f, .5f));
+                // The sprite covers the whole downloaded image, whatever its size.
+                Texture2D icon = wwwTexture.texture;
+                currentGame.GetComponent<Image>().sprite = Sprite.Create(icon, new Rect(0, 0, icon.width, icon.height), new Vector2(.5f, .5f));
+                wwwTexture.Dispose();
             }
         }
         // The template is removed only after all copies exist, since each entry is cloned from it.

@@ -88,7 +88,9 @@ public class VaRVideoPlayer : MonoBehaviour
 
 	private IEnumerator StartSubtitles()
 	{
-		subtitulosGO.Clear();
+		// The quads are collected on the first run only: a curved screen's quad is moved under its
+		// eye camera below, so on next, previous or a replay child 0 is no longer that quad.
+		if (subtitulosGO.Count == 0)
 		foreach (GameObject p in pantallas)
 		{
 			// Child 0 of each screen is taken to be its subtitle quad; the list order follows
@@ -152,6 +154,8 @@ public class VaRVideoPlayer : MonoBehaviour
 				s_ActivityContext = jc.GetStatic<AndroidJavaObject>("currentActivity");
 			}
 		}
+		// The player of the previous file (next, previous or a replay) is released first.
+		if (m_Video != null) m_Video.Dispose();
 		m_Video = new AndroidJavaObject("com.EasyMovieTexture.VideoPlayer");
 
 		hwAcceleration = PlayerPrefs.GetInt("HardwareAcceleration", 1);
@@ -162,6 +166,7 @@ public class VaRVideoPlayer : MonoBehaviour
 		if (path.StartsWith("http:", StringComparison.OrdinalIgnoreCase))
 		{
 			network = true;
+			if (smb != null) smb.Dispose();
 			smb = new AndroidJavaObject("com.var.smb.VaRSMB");
 		}
 		else
@@ -413,9 +418,7 @@ public class VaRVideoPlayer : MonoBehaviour
 					}
 					else
 					{
-						// persistentDataPath has no trailing separator, so the file lands beside
-						// the folder with "sub.srt" joined to its name.
-						string fullPath = Application.persistentDataPath + "sub.srt";
+						string fullPath = Path.Combine(Application.persistentDataPath, "sub.srt");
 						File.WriteAllBytes(fullPath, www.bytes);
 						SetSubtitleFile(fullPath);
 						subtitleTracks = 2;

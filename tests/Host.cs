@@ -14,7 +14,7 @@ public static class Host
 	public static string Reset()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "vrtests", Guid.NewGuid().ToString("N"));
-		Engine.Reset(dir + "/");
+		Engine.Reset(dir);
 		return dir;
 	}
 

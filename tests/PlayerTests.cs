@@ -88,6 +88,11 @@ public class PlayerTests
 		Assert.Equal(16f * 64 / 36, ScaleY("PantallaR"), 3);
 		Assert.Equal(1f, ScaleY("PantallaL"));
 		Assert.True(GameObject.Find("CamaraL/Subtitulos"));
+		// The next file (a.mp4 or a.ts) finds a.srt and keeps the quads of the first start, the moved one included.
+		p.NextFile();
+		Engine.Frame(3);
+		Assert.Equal((2, "a.srt"), (p.subtitleTracks, p.subtitleTracksDescription[1]));
+		Assert.Same(GameObject.Find("CamaraL/Subtitulos"), p.subtitulosGO[1]);
 		Assert.Empty(Engine.errors);
 	}
 

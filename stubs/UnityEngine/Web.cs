@@ -9,10 +9,10 @@ using System.Text;
 namespace UnityEngine
 {
 	/// <summary>Fetched at construction: http(s) with HttpClient, file:// from disk.</summary>
-	public class WWW : YieldInstruction
+	public class WWW : YieldInstruction, IDisposable
 	{
 		static readonly HttpClient client = new HttpClient();
-		public byte[] bytes { get; } = new byte[0];
+		public byte[] bytes { get; private set; } = new byte[0];
 		public string error { get; }
 		public bool isDone => true;
 
@@ -37,6 +37,9 @@ namespace UnityEngine
 
 		public string text => Encoding.UTF8.GetString(bytes);
 
+		/// <summary>Releases the downloaded data.</summary>
+		public void Dispose() { bytes = new byte[0]; }
+
 		public Texture2D texture
 		{
 			get
@@ -49,7 +52,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>The Java class is the C# class of the same full name in the stand-ins; members are reached by name.</summary>
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		internal object instance;
 		internal Type type;
@@ -80,6 +83,9 @@ namespace UnityEngine
 		public void Call(string methodName, params object[] args) { Invoke(methodName, false, args); }
 		public T Call<T>(string methodName, params object[] args) => (T)Wrap<T>(Invoke(methodName, false, args));
 		public T CallStatic<T>(string methodName, params object[] args) => (T)Wrap<T>(Invoke(methodName, true, args));
+
+		/// <summary>Releases the reference to the Java object; it is not called after this.</summary>
+		public void Dispose() { instance = null; }
 
 		public T GetStatic<T>(string fieldName)
 		{
