@@ -73,8 +73,7 @@ public class UIMoreGames : MonoBehaviour
         // first so a trailing line break does not become part of a name.
         WWW www = new WWW(listUrl);
         yield return www;
-        string tempgames = www.text.Replace("\n", string.Empty);
-        games = tempgames.Split(';');
+        games = www.text.Replace("\n", string.Empty).Split(';');
         www.Dispose();
         foreach(string game in games)
         {

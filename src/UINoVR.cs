@@ -49,7 +49,7 @@ public class UINoVR : MonoBehaviour {
         // Waits one second so the player has had time to load and report a duration before the
         // seek slider gets its maximum.
         yield return new WaitForSeconds(1);
-        posicion.maxValue = (float) player.GetDuration();
+        posicion.maxValue = player.GetDuration();
     }
     IEnumerator DesaparecerControl()
     {

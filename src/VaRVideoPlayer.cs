@@ -137,7 +137,7 @@ public class VaRVideoPlayer : MonoBehaviour
 	}
 	public void Init()
 	{
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		material = gameObject.GetComponent<MeshRenderer>().sharedMaterial;
 
 		pantallas.Clear();
@@ -383,9 +383,6 @@ public class VaRVideoPlayer : MonoBehaviour
 
 		if (subtitlePath.Length > 0)
 		{			
-			subtitlePath = PlayerPrefs.GetString("SelectedSubtitle", null);
-			// Substring(0) returns the same text and changes nothing.
-			subtitlePath = subtitlePath.Substring(0);
 			SetSubtitleFile(subtitlePath);
 			subtitleTracks = 2;
 			subtitleTracksDescription[0] = "Disable";
@@ -521,7 +518,7 @@ public class VaRVideoPlayer : MonoBehaviour
 		float x = ((float)Call_GetVideoHeight() / (float)Call_GetVideoWidth());
 
 
-		for (int i = 0; i < pantallas.ToArray().Length; i++)
+		for (int i = 0; i < pantallas.Count; i++)
 		{
 			if (!pantallas[i].GetComponent<Pantalla>().pantallaCurva)
 			{
@@ -646,7 +643,7 @@ public class VaRVideoPlayer : MonoBehaviour
 		{
 			// A zero fraction is replaced with a tiny positive value, so seeking to 0 still sends
 			// a nonzero position.
-			m_Video.Call("SetSeekPosition", System.Convert.ToSingle(0.000001f));
+			m_Video.Call("SetSeekPosition", 0.000001f);
 		}
 		else
 		{

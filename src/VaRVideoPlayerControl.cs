@@ -77,7 +77,7 @@ public class VaRVideoPlayerControl : MonoBehaviour
 		// finished.
 		float x = ((float)mediaPlayer.height / (float)mediaPlayer.width);
 
-		for (int i = 0; i < pantallas.ToArray().Length; i++)
+		for (int i = 0; i < pantallas.Count; i++)
 		{
 			if (!pantallas[i].GetComponent<Pantalla>().pantallaCurva)
 			{
