@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 and 2: the launcher screen, built as the example builds it.
+// The launcher screen, built as the example builds it.
 public class CookiesTests
 {
 	static void Start(string uri)

@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 3-11: main menu, more apps, source menu and the file browsers.
+// Main menu, more apps, source menu and the file browsers.
 public class MenuTests
 {
 	// The script on `root`, with one child per public object field holding that field's component.
@@ -49,7 +49,7 @@ public class MenuTests
 
 	static string Text(string n) => GameObject.Find(n).GetComponent<Text>().text;
 
-	[Fact] // Job 3
+	[Fact]
 	public void MainMenuRoutesItsButtons()
 	{
 		Host.Reset();
@@ -69,7 +69,7 @@ public class MenuTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // Job 4
+	[Fact]
 	public void MainMenuSharesThroughTheChooser()
 	{
 		Host.Reset();
@@ -83,7 +83,7 @@ public class MenuTests
 		Assert.Equal("https://play.google.com/store/apps/details?id=com.example.VRVideoPlayer", send.extras[Intent.EXTRA_TEXT]);
 	}
 
-	[Fact] // Job 5
+	[Fact]
 	public void MoreGamesListsOtherAppsFromTheServer()
 	{
 		Host.Reset();
@@ -130,7 +130,7 @@ public class MenuTests
 
 	static float X(GameObject g) => g.transform.localPosition.x;
 
-	[Fact] // Job 6
+	[Fact]
 	public void BrowserModePanelsSlideAndButtonsLeave()
 	{
 		Host.Reset();
@@ -153,7 +153,7 @@ public class MenuTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // Job 7
+	[Fact]
 	public void GalleryPicksOpenTheirScenes()
 	{
 		string dir = Host.Reset();
@@ -184,7 +184,7 @@ public class MenuTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // Job 8
+	[Fact]
 	public void SettingsAreStoredAndShown()
 	{
 		Host.Reset();
@@ -213,7 +213,7 @@ public class MenuTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // Job 9
+	[Fact]
 	public void NoGyroscopeNoticePulses()
 	{
 		Host.Reset();
@@ -253,7 +253,7 @@ public class MenuTests
 		return dir;
 	}
 
-	[Fact] // Job 10
+	[Fact]
 	public void FileBrowserListsAndOpens()
 	{
 		string dir = Folder(Path.Combine(Host.Reset(), "media"), "a.mp4", "p.JPG", "notes.txt", "Sub/b.mkv");
@@ -270,7 +270,7 @@ public class MenuTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // Job 11
+	[Fact]
 	public void SubtitleBrowserPicksAnSrt()
 	{
 		string dir = Folder(Path.Combine(Host.Reset(), "media"), "a.mp4", "a.srt");

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using St = MediaPlayerCtrl.MEDIAPLAYER_STATE;
 
-// Jobs 19-26: overlay (UILite) on the LITE player, photo viewer, UINoVR, Control.
+// Overlay (UILite) on the LITE player, photo viewer, UINoVR, Control.
 public class OverlayTests
 {
 	// UILite's Canvas (C/ PanelControles, A/ PanelAjustes, ~ handle text); objects on the paths get Button, Slider, Text
@@ -61,7 +61,7 @@ public class OverlayTests
 		return GameObject.FindObjectOfType<MediaPlayerCtrl>();
 	}
 
-	[Fact] // 19
+	[Fact]
 	public void OverlayStart()
 	{
 		Media("file://", "wide.mp4:a.mp4");
@@ -79,7 +79,7 @@ public class OverlayTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // 20
+	[Fact]
 	public void PlaybackControls()
 	{
 		Media("file://", "wide.mp4:a.mp4", "tall.mp4:b.mp4");
@@ -110,7 +110,7 @@ public class OverlayTests
 		}
 	}
 
-	[Fact] // 21
+	[Fact]
 	public void ViewSettings()
 	{
 		Media("file://", "wide.mp4:a.mp4");
@@ -161,7 +161,7 @@ public class OverlayTests
 		Assert.Equal((false, true), (On("A/"), On("C/Settings")));
 	}
 
-	[Fact] // 22
+	[Fact]
 	public void ResetViewTimesEscape()
 	{
 		Media("file://", "wide.mp4:a.mp4");
@@ -186,7 +186,7 @@ public class OverlayTests
 		Assert.Equal(("SelectMode", St.STOPPED), (Application.loadedLevelName, m.m_CurrentState));
 	}
 
-	[Fact] // 23
+	[Fact]
 	public void LastingError()
 	{
 		Media("file://", "photo.jpg:a.mp4", "wide.mp4:b.mp4");
@@ -202,7 +202,7 @@ public class OverlayTests
 		Assert.Equal(("BUFFERING...", false), (T("Buffering/Msg"), On("Buffering")));
 	}
 
-	[Fact] // 24 (and 19's CameraCardboard case)
+	[Fact]
 	public void PhotoViewer()
 	{
 		Media("", "photo.jpg:a.jpg", "icon.png:b.png", "photo.jpg:c.jpeg", "wide.mp4:d.mp4");
@@ -245,7 +245,7 @@ public class OverlayTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // 25
+	[Fact]
 	public void NoVRScreen()
 	{
 		Media("file://", "wide.mp4:a.mp4");
@@ -284,7 +284,7 @@ public class OverlayTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // 26
+	[Fact]
 	public void HeadTracking()
 	{
 		Host.Reset();

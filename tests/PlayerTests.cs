@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 12-18: the FULL player (VaRVideoPlayer) and its second host (VaRVideoPlayerControl).
+// The FULL player (VaRVideoPlayer) and its second host (VaRVideoPlayerControl).
 public class PlayerTests
 {
 	// The player scene: its object, two screens each with a subtitle quad, eye cameras, the control canvases.
@@ -59,7 +59,7 @@ public class PlayerTests
 
 	static float ScaleY(string name) => GameObject.Find(name).transform.localScale.y;
 
-	[Fact] // 12
+	[Fact]
 	public void PlaysALocalVideo()
 	{
 		string dir = Host.Reset();
@@ -96,7 +96,7 @@ public class PlayerTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // 13
+	[Fact]
 	public void NextAndPreviousWalkTheFolderAndTheEndFollowsTheLoopMode()
 	{
 		string dir = Host.Reset();
@@ -127,7 +127,7 @@ public class PlayerTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // 14
+	[Fact]
 	public void ControlsReachThePlayer()
 	{
 		string dir = Host.Reset();
@@ -159,7 +159,7 @@ public class PlayerTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // 15
+	[Fact]
 	public void AnUnplayableFileReloadsTheSceneAfterThreeSeconds()
 	{
 		string dir = Host.Reset();
@@ -182,7 +182,7 @@ public class PlayerTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // 16
+	[Fact]
 	public void PlaysFromAShareThroughTheGateway()
 	{
 		string dir = Host.Reset(), root = dir + "/smb", share = root + "/host/share/dir";
@@ -231,7 +231,7 @@ public class PlayerTests
 		finally { http.Close(); }
 	}
 
-	[Fact] // 17
+	[Fact]
 	public void LosingFocusWhilePlayingPausesAndShowsPlay()
 	{
 		string dir = Host.Reset();
@@ -258,7 +258,7 @@ public class PlayerTests
 		Assert.Empty(Engine.errors);
 	}
 
-	[Fact] // 18
+	[Fact]
 	public void TheSecondHostStartsRendersAndResizes()
 	{
 		string dir = Host.Reset();
