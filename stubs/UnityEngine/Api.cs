@@ -132,9 +132,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public float distance { get; internal set; }
-		public Transform transform => collider.transform;
 	}
 
 	public static class Physics
@@ -155,7 +152,7 @@ namespace UnityEngine
 					if (hit && near <= best)
 					{
 						best = near;
-						hitInfo = new RaycastHit { collider = box, point = origin + dir * near, distance = near };
+						hitInfo = new RaycastHit { collider = box };
 					}
 				}
 			return hitInfo.collider != null;

@@ -18,12 +18,10 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		public IntPtr nativeTexture { get; private set; }
-
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
 		public static Texture2D CreateExternalTexture(int width, int height, TextureFormat format, bool mipmap, bool linear, IntPtr nativeTex) =>
-			new Texture2D(width, height) { nativeTexture = nativeTex };
+			new Texture2D(width, height);
 
 		/// <summary>Takes the size from the PNG or JPEG header; false when the data is neither.</summary>
 		public bool LoadImage(byte[] data)

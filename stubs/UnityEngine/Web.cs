@@ -14,7 +14,6 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient();
 		public byte[] bytes { get; private set; } = new byte[0];
 		public string error { get; }
-		public bool isDone => true;
 
 		public WWW(string url)
 		{
