@@ -113,7 +113,7 @@ public class MenuTests
 		Engine.Frame(5);
 		Transform promo = GameObject.Find("CrossPromotion").transform;
 		Assert.Equal(new[] { "com.a.one", "com.b.two" }, Enumerable.Range(0, promo.childCount).Select(i => promo.GetChild(i).name));
-		Assert.Equal(128, promo.GetChild(1).GetComponent<Image>().sprite.texture.width);
+		Assert.Equal(new Rect(0, 0, 128, 96), promo.GetChild(1).GetComponent<Image>().sprite.rect);
 
 		promo.GetChild(0).localPosition = new Vector3(0, 100, 0);
 		Engine.Tap(new Vector3(0, 100, 0));
